@@ -223,7 +223,7 @@ namespace Minomex.FindMe
             this.textLabel.Font = new System.Drawing.Font( "Tahoma", 7F, System.Drawing.FontStyle.Regular );
             this.textLabel.Location = new System.Drawing.Point( 3, 4 );
             this.textLabel.Name = "textLabel";
-            this.textLabel.Size = new System.Drawing.Size( 233, 11 );
+            this.textLabel.Size = new System.Drawing.Size( 233, 12 );
             this.textLabel.Text = "Offline";
             // 
             // displayTimer
@@ -258,9 +258,9 @@ namespace Minomex.FindMe
             // zoomOutButton
             // 
             this.zoomOutButton.Font = new System.Drawing.Font( "Tahoma", 7F, System.Drawing.FontStyle.Regular );
-            this.zoomOutButton.Location = new System.Drawing.Point( 186, 231 );
+            this.zoomOutButton.Location = new System.Drawing.Point( 180, 227 );
             this.zoomOutButton.Name = "zoomOutButton";
-            this.zoomOutButton.Size = new System.Drawing.Size( 50, 16 );
+            this.zoomOutButton.Size = new System.Drawing.Size( 56, 20 );
             this.zoomOutButton.TabIndex = 6;
             this.zoomOutButton.Text = "Zoom Out";
             this.zoomOutButton.Click += new System.EventHandler( this.zoomOutButton_Click );
@@ -268,9 +268,9 @@ namespace Minomex.FindMe
             // zoomInButton
             // 
             this.zoomInButton.Font = new System.Drawing.Font( "Tahoma", 7F, System.Drawing.FontStyle.Regular );
-            this.zoomInButton.Location = new System.Drawing.Point( 186, 212 );
+            this.zoomInButton.Location = new System.Drawing.Point( 180, 204 );
             this.zoomInButton.Name = "zoomInButton";
-            this.zoomInButton.Size = new System.Drawing.Size( 50, 16 );
+            this.zoomInButton.Size = new System.Drawing.Size( 56, 20 );
             this.zoomInButton.TabIndex = 5;
             this.zoomInButton.Text = "Zoom In";
             this.zoomInButton.Click += new System.EventHandler( this.zoomInButton_Click );
@@ -554,7 +554,8 @@ namespace Minomex.FindMe
         private void Exit()
         {
             // Stop runs before the settings are saved, so the position saved is the last one
-            // displayed.
+            // displayed. Application.Exit raises Closing again, which must not come back here.
+            this.Closing -= new System.ComponentModel.CancelEventHandler( this.MainForm_Closing );
             Stop();
             SaveSettings();
             Application.Exit();
@@ -680,7 +681,7 @@ namespace Minomex.FindMe
 
         private void ReadSettings()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar + "settings.dat";
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + "settings.dat";
 
             if (File.Exists(path))
             {
@@ -727,7 +728,7 @@ namespace Minomex.FindMe
 
         private void SaveSettings()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar + "settings.dat";
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + "settings.dat";
 
             // Written in the en-US format that ReadSettings parses on the next start.
             settings["StartMagnitude"] = String.Format(usFormat.NumberFormat,"{0}", position.Magnitude);
@@ -1177,7 +1178,7 @@ namespace Minomex.FindMe
             Point currentPoint = points[0];
             filteredPoints.Add(currentPoint);
 
-            for (int i = 0; i < points.Count -1; i++)
+            for (int i = 0; i < points.Count; i++)
             {
                 double distance = Distance(currentPoint, points[i]);
                 if (distance > filterDistance)

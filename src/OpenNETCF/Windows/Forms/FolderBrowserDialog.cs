@@ -18,7 +18,7 @@ namespace OpenNETCF.Windows.Forms
             return m_dialog.ShowDialog();
         }
 
-        public void Reset()
+        public override void Reset()
         {
             m_dialog.Reset();
         }

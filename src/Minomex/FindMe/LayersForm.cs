@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Minomex.FindMe
+{
+    /// <summary>
+    /// One check box a layer: unchecking one hides its points on the map.
+    /// </summary>
+    public class LayersForm : Form
+    {
+        public LayersForm(List<DataLayer> layers)
+        {
+            int y = 8;
+            foreach (DataLayer layer in layers)
+            {
+                CheckBox box = new CheckBox();
+                box.Checked = layer.Visible;
+                box.Location = new Point(8, y);
+                box.Size = new Size(224, 20);
+                box.Tag = layer;
+                box.Text = layer.Name;
+                box.CheckedChanged += new EventHandler(box_CheckedChanged);
+                this.Controls.Add(box);
+                y += 24;
+            }
+
+            Button okButton = new Button();
+            okButton.DialogResult = DialogResult.OK;
+            okButton.Location = new Point(160, y + 8);
+            okButton.Size = new Size(72, 24);
+            okButton.Text = "OK";
+
+            this.Controls.Add(okButton);
+            this.AcceptButton = okButton;
+            this.CancelButton = okButton;
+            this.AutoScroll = true;
+            this.ClientSize = new Size(240, Math.Min(y + 40, 268));
+            this.Text = "Info Layers";
+        }
+
+        private void box_CheckedChanged(object sender, EventArgs e)
+        {
+            CheckBox box = (CheckBox)sender;
+            ((DataLayer)box.Tag).Visible = box.Checked;
+        }
+    }
+}
