@@ -70,13 +70,16 @@ namespace FindMe.Tests
         public void DefaultViewReturnsToLevel11OverTheDefaultPosition()
         {
             MainForm main = App.Start("MapFolder:none\nStartLevel:15\nStartLatitude:10.5\nStartMagnitude:-3.25\n");
-            Assert.Equal(15, App.Get<int>(main, "level"));
+            Button zoomIn = App.Get<Button>(main, "zoomInButton");
+            zoomIn.PerformClick();
+            Assert.False(zoomIn.Enabled);
 
             App.Menu(main, "defaultViewMenuItem_Click");
             GpsPoint position = App.Get<GpsPoint>(main, "position");
             Assert.Equal(11, App.Get<int>(main, "level"));
             Assert.Equal(44.816969166, position.Latitude);
             Assert.Equal(20.461005277, position.Magnitude);
+            Assert.True(zoomIn.Enabled);
             App.Close(main);
         }
 

@@ -880,6 +880,9 @@ namespace Minomex.FindMe
             position.Latitude = 44.816969166;
 
             displayPane.Refresh();
+
+            zoomInButton.Enabled = level < maxLevel;
+            zoomOutButton.Enabled = level > minLevel;
         }
 
         private void ZoomIn()
