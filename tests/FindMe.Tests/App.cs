@@ -126,6 +126,21 @@ namespace FindMe.Tests
             timer.Start();
         }
 
+        /// <summary>
+        /// The text of the message box that action shows, answered with OK.
+        /// </summary>
+        public static string Message(Action action)
+        {
+            string shown = null;
+            OnDialog(delegate(Form dialog)
+            {
+                shown = Get<string>(dialog, "msgbox_text");
+                Click(dialog, "OK");
+            });
+            action();
+            return shown;
+        }
+
         public static List<T> All<T>(Control parent) where T : Control
         {
             List<T> found = new List<T>();

@@ -45,14 +45,7 @@ namespace FindMe.Tests
         public void APortThatCannotBeOpenedShowsTheErrorAndStaysOffline()
         {
             MainForm main = App.Start("Port:/nonexistent/gps\nMapFolder:none\n");
-            string shown = null;
-            App.OnDialog(delegate(Form dialog)
-            {
-                shown = App.Get<string>(dialog, "msgbox_text");
-                App.Click(dialog, "OK");
-            });
-            App.Menu(main, "connectMenuItem_Click");
-            Assert.StartsWith("Error opening port.", shown);
+            Assert.StartsWith("Error opening port.", App.Message(() => App.Menu(main, "connectMenuItem_Click")));
             Assert.Equal("Offline", Status(main));
             App.Close(main);
         }

@@ -71,14 +71,7 @@ namespace FindMe.Tests
 
             App.Menu(main, "clearWaypointsMenuItem_Click");
             Assert.Empty(waypoints);
-            string shown = null;
-            App.OnDialog(delegate(Form dialog)
-            {
-                shown = App.Get<string>(dialog, "msgbox_text");
-                App.Click(dialog, "OK");
-            });
-            App.Menu(main, "saveWaypointsMenuItem_Click");
-            Assert.Equal("Nothing to save.", shown);
+            Assert.Equal("Nothing to save.", App.Message(() => App.Menu(main, "saveWaypointsMenuItem_Click")));
             App.Close(main);
         }
     }

@@ -13,15 +13,9 @@ namespace Minomex.FindMe
             label.Size = new Size(224, 40);
             label.Text = "FindMe " + Assembly.GetExecutingAssembly().GetName().Version;
 
-            Button okButton = new Button();
-            okButton.DialogResult = DialogResult.OK;
-            okButton.Location = new Point(160, 56);
-            okButton.Size = new Size(72, 24);
-            okButton.Text = "OK";
-
-            this.Controls.AddRange(new Control[] { label, okButton });
-            this.AcceptButton = okButton;
-            this.CancelButton = okButton;
+            this.Controls.Add(label);
+            this.AcceptButton = Dialogs.AddButton(this, "OK", 160, 56, DialogResult.OK);
+            this.CancelButton = this.AcceptButton;
             this.ClientSize = new Size(240, 88);
             this.Text = "About";
         }

@@ -23,15 +23,9 @@ namespace Minomex.FindMe
             descriptionLabel.Text = point.Description;
             descriptionLabel.UseMnemonic = false;
 
-            Button okButton = new Button();
-            okButton.DialogResult = DialogResult.OK;
-            okButton.Location = new Point(160, 128);
-            okButton.Size = new Size(72, 24);
-            okButton.Text = "OK";
-
-            this.Controls.AddRange(new Control[] { nameLabel, descriptionLabel, okButton });
-            this.AcceptButton = okButton;
-            this.CancelButton = okButton;
+            this.Controls.AddRange(new Control[] { nameLabel, descriptionLabel });
+            this.AcceptButton = Dialogs.AddButton(this, "OK", 160, 128, DialogResult.OK);
+            this.CancelButton = this.AcceptButton;
             this.ClientSize = new Size(240, 160);
             this.Text = "Info";
         }

@@ -26,15 +26,8 @@ namespace Minomex.FindMe
                 y += 24;
             }
 
-            Button okButton = new Button();
-            okButton.DialogResult = DialogResult.OK;
-            okButton.Location = new Point(160, y + 8);
-            okButton.Size = new Size(72, 24);
-            okButton.Text = "OK";
-
-            this.Controls.Add(okButton);
-            this.AcceptButton = okButton;
-            this.CancelButton = okButton;
+            this.AcceptButton = Dialogs.AddButton(this, "OK", 160, y + 8, DialogResult.OK);
+            this.CancelButton = this.AcceptButton;
             this.AutoScroll = true;
             this.ClientSize = new Size(240, Math.Min(y + 40, 268));
             this.Text = "Info Layers";

@@ -19,20 +19,9 @@ namespace Minomex.FindMe
         {
             this.settings = settings;
 
-            Label portLabel = new Label();
-            portLabel.Location = new Point(8, 8);
-            portLabel.Size = new Size(224, 16);
-            portLabel.Text = "Port";
-            portBox.Location = new Point(8, 26);
-            portBox.Size = new Size(224, 20);
+            Dialogs.AddField(this, "Port", portBox, 8, 224);
             portBox.Text = settings["Port"] as string;
-
-            Label folderLabel = new Label();
-            folderLabel.Location = new Point(8, 52);
-            folderLabel.Size = new Size(224, 16);
-            folderLabel.Text = "Map folder";
-            folderBox.Location = new Point(8, 70);
-            folderBox.Size = new Size(192, 20);
+            Dialogs.AddField(this, "Map folder", folderBox, 52, 192);
             folderBox.Text = settings["MapFolder"] as string;
 
             Button browseButton = new Button();
@@ -40,22 +29,12 @@ namespace Minomex.FindMe
             browseButton.Size = new Size(28, 22);
             browseButton.Text = "...";
             browseButton.Click += new EventHandler(browseButton_Click);
+            this.Controls.Add(browseButton);
 
-            Button okButton = new Button();
-            okButton.Location = new Point(80, 100);
-            okButton.Size = new Size(72, 24);
-            okButton.Text = "OK";
+            Button okButton = Dialogs.AddButton(this, "OK", 80, 100, DialogResult.OK);
             okButton.Click += new EventHandler(okButton_Click);
-
-            Button cancelButton = new Button();
-            cancelButton.DialogResult = DialogResult.Cancel;
-            cancelButton.Location = new Point(160, 100);
-            cancelButton.Size = new Size(72, 24);
-            cancelButton.Text = "Cancel";
-
-            this.Controls.AddRange(new Control[] { portLabel, portBox, folderLabel, folderBox, browseButton, okButton, cancelButton });
             this.AcceptButton = okButton;
-            this.CancelButton = cancelButton;
+            this.CancelButton = Dialogs.AddButton(this, "Cancel", 160, 100, DialogResult.Cancel);
             this.ClientSize = new Size(240, 132);
             this.Text = "Settings";
         }
@@ -75,7 +54,6 @@ namespace Minomex.FindMe
         {
             settings["Port"] = portBox.Text;
             settings["MapFolder"] = folderBox.Text;
-            this.DialogResult = DialogResult.OK;
         }
     }
 }
