@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -161,14 +162,8 @@ namespace FindMe.Tests
         public static void Close(MainForm main)
         {
             main.Dispose();
-            foreach (Form form in new List<Form>(OpenForms()))
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
-        }
-
-        static IEnumerable<Form> OpenForms()
-        {
-            foreach (Form form in Application.OpenForms)
-                yield return form;
         }
     }
 }
