@@ -11,6 +11,11 @@ using System.Reflection;
 using System.Resources;
 using System.Drawing.Drawing2D;
 using System.Threading;
+using Minomex.FindMe;
+using System.Drawing.Imaging;
+using System.Timers;
+using Minomex.FindMe.Properties;
+using OpenNETCF.Windows.Forms;
 
 
 
