@@ -33,7 +33,7 @@ namespace FindMe.Tests
             Tick(main);
             GpsPoint position = App.Get<GpsPoint>(main, "position");
             Assert.Equal(44.816968, position.Latitude, 6);
-            Assert.Equal(20.461005, position.Magnitude, 6);
+            Assert.Equal(20.461005, position.Longitude, 6);
             Assert.Equal(position.ToString(), Status(main));
 
             App.Menu(main, "disconnectMenuItem_Click");

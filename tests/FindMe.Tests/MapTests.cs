@@ -52,7 +52,7 @@ namespace FindMe.Tests
             App.Map(main);
             int x, y, movedX, movedY;
             GpsPoint before = App.Get<GpsPoint>(main, "position");
-            Tiles.LatLongToPixelXY(before.Latitude, before.Magnitude, 11, out x, out y);
+            Tiles.LatLongToPixelXY(before.Latitude, before.Longitude, 11, out x, out y);
 
             App.Press(main, 100, 100);
             App.Release(main, 104, 105);
@@ -60,7 +60,7 @@ namespace FindMe.Tests
 
             App.Release(main, 140, 130);
             GpsPoint after = App.Get<GpsPoint>(main, "position");
-            Tiles.LatLongToPixelXY(after.Latitude, after.Magnitude, 11, out movedX, out movedY);
+            Tiles.LatLongToPixelXY(after.Latitude, after.Longitude, 11, out movedX, out movedY);
             Assert.Equal(x - 40, movedX);
             Assert.Equal(y - 30, movedY);
             App.Close(main);
@@ -78,7 +78,7 @@ namespace FindMe.Tests
             GpsPoint position = App.Get<GpsPoint>(main, "position");
             Assert.Equal(11, App.Get<int>(main, "level"));
             Assert.Equal(44.816969166, position.Latitude);
-            Assert.Equal(20.461005277, position.Magnitude);
+            Assert.Equal(20.461005277, position.Longitude);
             Assert.True(zoomIn.Enabled);
             App.Close(main);
         }
@@ -100,7 +100,7 @@ namespace FindMe.Tests
 
             main = App.Start(saved);
             Assert.Equal(12, App.Get<int>(main, "level"));
-            Assert.Equal(position.Magnitude, App.Get<GpsPoint>(main, "position").Magnitude, 9);
+            Assert.Equal(position.Longitude, App.Get<GpsPoint>(main, "position").Longitude, 9);
             Assert.Equal("COM7", App.Get<System.Collections.Hashtable>(main, "settings")["Port"]);
             App.Close(main);
         }

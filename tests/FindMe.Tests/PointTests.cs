@@ -73,7 +73,7 @@ namespace FindMe.Tests
             Assert.Equal("Sights", layers[0].Name);
             Assert.Equal(new[] { "Square", "Tower" }, layers[0].Points.ConvertAll(p => p.Name));
             Assert.Equal(1, layers[0].Points[1].Hint);
-            Assert.Equal(20.5151, layers[0].Points[1].Magnitude);
+            Assert.Equal(20.5151, layers[0].Points[1].Longitude);
             App.Close(main);
         }
 

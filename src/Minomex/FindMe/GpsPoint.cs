@@ -4,27 +4,27 @@ using System.Globalization;
 namespace Minomex.FindMe
 {
     /// <summary>
-    /// A position in degrees. Magnitude is the longitude, and comes before latitude as in POI.
+    /// A position in degrees. Longitude comes before latitude, as in POI.
     /// </summary>
     public class GpsPoint
     {
-        private double magnitude = 0.0;
+        private double longitude = 0.0;
         private double latitude = 0.0;
 
         public GpsPoint()
         {
         }
 
-        public GpsPoint(double magnitude, double latitude)
+        public GpsPoint(double longitude, double latitude)
         {
-            this.magnitude = magnitude;
+            this.longitude = longitude;
             this.latitude = latitude;
         }
 
-        public double Magnitude
+        public double Longitude
         {
-            get { return magnitude; }
-            set { magnitude = value; }
+            get { return longitude; }
+            set { longitude = value; }
         }
 
         public double Latitude
@@ -35,7 +35,7 @@ namespace Minomex.FindMe
 
         public GpsPoint Clone()
         {
-            return new GpsPoint(magnitude, latitude);
+            return new GpsPoint(longitude, latitude);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Minomex.FindMe
         /// </summary>
         public override string ToString()
         {
-            return String.Format(CultureInfo.InvariantCulture, "Lat {0:0.000000} Lon {1:0.000000}", latitude, magnitude);
+            return String.Format(CultureInfo.InvariantCulture, "Lat {0:0.000000} Lon {1:0.000000}", latitude, longitude);
         }
     }
 }

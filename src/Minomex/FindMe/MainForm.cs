@@ -386,7 +386,7 @@ namespace Minomex.FindMe
 
                 int tileX = 0, tileY = 0;
 
-                Tiles.LatLongToPixelXY(position.Latitude, position.Magnitude, level, out x, out y);
+                Tiles.LatLongToPixelXY(position.Latitude, position.Longitude, level, out x, out y);
 
                 centerPixel = new Point(x, y);
 
@@ -490,7 +490,7 @@ namespace Minomex.FindMe
                     if (point.MaxLevel <= level)
                     {
                         int x = 0, y = 0;
-                        Tiles.LatLongToPixelXY(point.Latitude, point.Magnitude, level, out x, out y);
+                        Tiles.LatLongToPixelXY(point.Latitude, point.Longitude, level, out x, out y);
                         if (rect.Contains(x, y))
                         {
                             // Bounds are a 10x10 box offset 6 pixels up and left of the point. It
@@ -539,7 +539,7 @@ namespace Minomex.FindMe
                 foreach (POI point in waypoints)
                 {
                     int x = 0, y = 0;
-                    Tiles.LatLongToPixelXY(point.Latitude, point.Magnitude, level, out x, out y);
+                    Tiles.LatLongToPixelXY(point.Latitude, point.Longitude, level, out x, out y);
                     if (rect.Contains(x, y))
                     {
                         int RX = x - (centerPixel.X - clip.Width / 2);
@@ -622,14 +622,14 @@ namespace Minomex.FindMe
                         // "4449.0181" gives 44 + 49.0181 / 60 = 44.816968. Hemisphere fields 4 and
                         // 6 are not read, so the result is never negative.
                         double latitude = Convert.ToDouble(splittedLine[3].Substring(0, 2));
-                        double lat_second = Convert.ToDouble(splittedLine[3].Substring(2), usFormat);
-                        latitude = latitude + lat_second / 60;
+                        double lat_minutes = Convert.ToDouble(splittedLine[3].Substring(2), usFormat);
+                        latitude = latitude + lat_minutes / 60;
 
-                        double magnitute = Convert.ToDouble(splittedLine[5].Substring(0, 3));
-                        double mag_second = Convert.ToDouble(splittedLine[5].Substring(3), usFormat);
-                        magnitute = magnitute + mag_second / 60;
+                        double longitude = Convert.ToDouble(splittedLine[5].Substring(0, 3));
+                        double lon_minutes = Convert.ToDouble(splittedLine[5].Substring(3), usFormat);
+                        longitude = longitude + lon_minutes / 60;
 
-                        location = new GpsPoint(magnitute, latitude);
+                        location = new GpsPoint(longitude, latitude);
                     }
                     isValid = valid;
                 }
@@ -736,7 +736,7 @@ namespace Minomex.FindMe
             string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + "settings.dat";
 
             // Written in the en-US format that ReadSettings parses on the next start.
-            settings["StartMagnitude"] = String.Format(usFormat.NumberFormat,"{0}", position.Magnitude);
+            settings["StartMagnitude"] = String.Format(usFormat.NumberFormat,"{0}", position.Longitude);
             settings["StartLatitude"] = String.Format(usFormat.NumberFormat, "{0}", position.Latitude);
             settings["StartLevel"] = level.ToString();
           
@@ -881,7 +881,7 @@ namespace Minomex.FindMe
         {
             level = 11;
             // The start position here must match the defaults in ReadSettings.
-            position.Magnitude = 20.461005277;
+            position.Longitude = 20.461005277;
             position.Latitude = 44.816969166;
 
             displayPane.Refresh();
@@ -1106,9 +1106,9 @@ namespace Minomex.FindMe
 
                 foreach (POI segment in waypoints)
                 {
-                    // Magnitude is written as the GPX lon attribute and Latitude as lat, in en-US
+                    // Longitude is written as the GPX lon attribute and Latitude as lat, in en-US
                     // format.
-                    data += "<wpt lon=\"" + segment.Magnitude.ToString(usFormat) + "\" lat=\"" + segment.Latitude.ToString(usFormat) + "\" >";
+                    data += "<wpt lon=\"" + segment.Longitude.ToString(usFormat) + "\" lat=\"" + segment.Latitude.ToString(usFormat) + "\" >";
                     data += "<name>" + ReplaceForXML(segment.Name) + "</name>";
                     data += "<description>" + ReplaceForXML(segment.Description) + "</description>";
 

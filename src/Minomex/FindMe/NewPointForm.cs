@@ -32,7 +32,7 @@ namespace Minomex.FindMe
 
         private void okButton_Click(object sender, EventArgs e)
         {
-            waypoints.Add(new POI(nameBox.Text, descriptionBox.Text, position.Magnitude, position.Latitude, int.MaxValue, 0));
+            waypoints.Add(new POI(nameBox.Text, descriptionBox.Text, position.Longitude, position.Latitude, int.MaxValue, 0));
         }
     }
 }

@@ -22,18 +22,18 @@ namespace Minomex.FindMe
         private string name = string.Empty;
         private string description = string.Empty;
         private double latitude = 0.0;
-        private double magnitude = 0.0;
+        private double longitude = 0.0;
         private int maxScale = int.MaxValue;
         private int hint = 0;
 
         /// <summary>
-        /// Magnitude comes before latitude here, unlike the field order.
+        /// Longitude comes before latitude here, unlike the field order.
         /// </summary>
-        public POI(string name, string description, double magnitude, double latitude, int maxScale, int hint)
+        public POI(string name, string description, double longitude, double latitude, int maxScale, int hint)
         {
             this.name = name;
             this.description = description;
-            this.magnitude = magnitude;
+            this.longitude = longitude;
             this.latitude = latitude;
             this.maxScale = maxScale;
             this.hint = hint;
@@ -82,10 +82,10 @@ namespace Minomex.FindMe
             set { description = value; }
         }
 
-        public double Magnitude
+        public double Longitude
         {
-            get { return magnitude; }
-            set { magnitude = value; }
+            get { return longitude; }
+            set { longitude = value; }
         }
 
         public double Latitude
