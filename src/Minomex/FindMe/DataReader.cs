@@ -121,7 +121,7 @@ namespace Minomex.FindMe
         private string randomString()
         {
             Random r = new Random();
-            string latitute = (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1);
+            string latitude = (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1);
             string longitude = (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1) + "" + (int)(r.NextDouble() * 10 - 1);
             // NextDouble() * 1 - 1 lies in [-1, 0), which casts to 0, so this is always "0".
             string latdeg = (int)(r.NextDouble() * 1 - 1) + "" ;
@@ -129,9 +129,9 @@ namespace Minomex.FindMe
             // Switches between status V and A every 30 ticks, e.g. ticks 0 to 29 give V and 30 to
             // 59 give A, so the demo alternates no-fix and fix periods.
             if ((counter/30)%2==0)
-                return "$GPRMC,170111,V,434"+latdeg+"."+latitute+",N,0201" + longdeg + "."+longitude +",E,000.0,360.0,060199,017.5,W*73";
+                return "$GPRMC,170111,V,434"+latdeg+"."+latitude+",N,0201" + longdeg + "."+longitude +",E,000.0,360.0,060199,017.5,W*73";
             else
-                return "$GPRMC,170111,A,434" + latdeg + "." + latitute + ",N,0201" + longdeg + "." + longitude + ",E,000.0,360.0,060199,017.5,W*73";
+                return "$GPRMC,170111,A,434" + latdeg + "." + latitude + ",N,0201" + longdeg + "." + longitude + ",E,000.0,360.0,060199,017.5,W*73";
         }
     }
 }
