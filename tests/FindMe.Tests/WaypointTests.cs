@@ -31,7 +31,7 @@ namespace FindMe.Tests
             Assert.Empty(waypoints);
 
             Answer("Camp", "OK");
-            App.Menu(main, "menuItem3_Click");
+            App.Menu(main, "addWaypointMainMenuItem_Click");
             Assert.Single(waypoints);
             Assert.Equal("Camp", waypoints[0].Name);
             Assert.Equal("by the river", waypoints[0].Description);

@@ -12,8 +12,8 @@ namespace Minomex.FindMe
         /// </summary>
         public static void Write(string filename, Hashtable content)
         {
-            FileStream fileRead = new FileStream(filename, FileMode.Create, FileAccess.Write);
-            StreamWriter textReader = new StreamWriter(fileRead);
+            FileStream fileWrite = new FileStream(filename, FileMode.Create, FileAccess.Write);
+            StreamWriter textWriter = new StreamWriter(fileWrite);
             string key;
             string data;
 
@@ -21,10 +21,10 @@ namespace Minomex.FindMe
             {
                 key = (string)o;
                 data = (string)content[key];
-                textReader.WriteLine(key + ":" +  data );
+                textWriter.WriteLine(key + ":" +  data );
             }
-            textReader.Close();
-            fileRead.Close();
+            textWriter.Close();
+            fileWrite.Close();
         }
         public static Hashtable Read(string filename)
         {

@@ -40,14 +40,14 @@ namespace Minomex.FindMe
         private System.Windows.Forms.MenuItem menuItem2;
         private ContextMenu contextMenu;
         private MenuItem addWaypointMenuItem;
-        private MenuItem menuItem1;
+        private MenuItem waypointsMenuItem;
         private MenuItem addWaypointMainMenuItem;
         private MenuItem clearWaypointsMenuItem;
         private MenuItem saveWaypointsMenuItem;
         private MenuItem menuItem3;
         private MenuItem defaultViewMenuItem;
         private MenuItem menuItem5;
-        private MenuItem menuItem6;
+        private MenuItem dataMenuItem;
         private MenuItem layersMenuItem;
         private LogForm logForm;
 
@@ -90,12 +90,12 @@ namespace Minomex.FindMe
             this.disconnectMenuItem = new System.Windows.Forms.MenuItem();
             this.logMenuItem = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.waypointsMenuItem = new System.Windows.Forms.MenuItem();
             this.addWaypointMainMenuItem = new System.Windows.Forms.MenuItem();
             this.saveWaypointsMenuItem = new System.Windows.Forms.MenuItem();
             this.menuItem3 = new System.Windows.Forms.MenuItem();
             this.clearWaypointsMenuItem = new System.Windows.Forms.MenuItem();
-            this.menuItem6 = new System.Windows.Forms.MenuItem();
+            this.dataMenuItem = new System.Windows.Forms.MenuItem();
             this.layersMenuItem = new System.Windows.Forms.MenuItem();
             this.menuItem2 = new System.Windows.Forms.MenuItem();
             this.defaultViewMenuItem = new System.Windows.Forms.MenuItem();
@@ -124,8 +124,8 @@ namespace Minomex.FindMe
             this.fileMenuItem.MenuItems.Add( this.disconnectMenuItem );
             this.fileMenuItem.MenuItems.Add( this.logMenuItem );
             this.fileMenuItem.MenuItems.Add( this.menuItem5 );
-            this.fileMenuItem.MenuItems.Add( this.menuItem1 );
-            this.fileMenuItem.MenuItems.Add( this.menuItem6 );
+            this.fileMenuItem.MenuItems.Add( this.waypointsMenuItem );
+            this.fileMenuItem.MenuItems.Add( this.dataMenuItem );
             this.fileMenuItem.MenuItems.Add( this.menuItem2 );
             this.fileMenuItem.MenuItems.Add( this.defaultViewMenuItem );
             this.fileMenuItem.MenuItems.Add( this.settingsMenuItem );
@@ -153,18 +153,18 @@ namespace Minomex.FindMe
             // 
             this.menuItem5.Text = "-";
             // 
-            // menuItem1
+            // waypointsMenuItem
             // 
-            this.menuItem1.MenuItems.Add( this.addWaypointMainMenuItem );
-            this.menuItem1.MenuItems.Add( this.saveWaypointsMenuItem );
-            this.menuItem1.MenuItems.Add( this.menuItem3 );
-            this.menuItem1.MenuItems.Add( this.clearWaypointsMenuItem );
-            this.menuItem1.Text = "Waypoints";
+            this.waypointsMenuItem.MenuItems.Add( this.addWaypointMainMenuItem );
+            this.waypointsMenuItem.MenuItems.Add( this.saveWaypointsMenuItem );
+            this.waypointsMenuItem.MenuItems.Add( this.menuItem3 );
+            this.waypointsMenuItem.MenuItems.Add( this.clearWaypointsMenuItem );
+            this.waypointsMenuItem.Text = "Waypoints";
             // 
             // addWaypointMainMenuItem
             // 
             this.addWaypointMainMenuItem.Text = "Add Waypoint Here";
-            this.addWaypointMainMenuItem.Click += new System.EventHandler( this.menuItem3_Click );
+            this.addWaypointMainMenuItem.Click += new System.EventHandler( this.addWaypointMainMenuItem_Click );
             // 
             // saveWaypointsMenuItem
             // 
@@ -180,10 +180,10 @@ namespace Minomex.FindMe
             this.clearWaypointsMenuItem.Text = "Clear Waypoints";
             this.clearWaypointsMenuItem.Click += new System.EventHandler( this.clearWaypointsMenuItem_Click );
             // 
-            // menuItem6
+            // dataMenuItem
             // 
-            this.menuItem6.MenuItems.Add( this.layersMenuItem );
-            this.menuItem6.Text = "Data";
+            this.dataMenuItem.MenuItems.Add( this.layersMenuItem );
+            this.dataMenuItem.Text = "Data";
             // 
             // layersMenuItem
             // 
@@ -351,7 +351,7 @@ namespace Minomex.FindMe
 
         public delegate void EmptyDelegate();
 
-        private void MainForm_ValidityChanged1(object sender, EventArgs e)
+        private void MainForm_ValidityChanged(object sender, EventArgs e)
         {
             if (isValid)
             {
@@ -1151,7 +1151,7 @@ namespace Minomex.FindMe
             ClearWaypoints();
         }
 
-        private void menuItem3_Click(object sender, EventArgs e)
+        private void addWaypointMainMenuItem_Click(object sender, EventArgs e)
         {
             AddWaypoint();
         }
