@@ -404,8 +404,8 @@ namespace Minomex.FindMe
                 Tiles.PixelXYToTileXY(finishX, finishY, out maxTileX, out maxTileY);
 
                 Tiles.PixelXYToTileXY(x, y, out tileX, out tileY);
-                int restX = x % 256;
-                int restY = y % 256;
+                int restX = x % Tiles.TileSize;
+                int restY = y % Tiles.TileSize;
 
                 // The off-screen bitmap is created once at the size the panel has on the first
                 // paint and reused after that.
@@ -421,8 +421,8 @@ namespace Minomex.FindMe
                         // its own tile, so that tile starts restX to the left of the panel centre.
                         // Example: x = 1000 gives tile 3 and restX 232, so tile 3 is drawn at
                         // centerX - 232 and tile 4 at centerX + 24.
-                        int posX = dispCenter.X - restX + (i - tileX) * 256;
-                        int posY = dispCenter.Y - restY + (j - tileY) * 256;
+                        int posX = dispCenter.X - restX + (i - tileX) * Tiles.TileSize;
+                        int posY = dispCenter.Y - restY + (j - tileY) * Tiles.TileSize;
 
 
                         string quadKey = Tiles.TileXYToQuadKey(i, j, level);
@@ -728,7 +728,7 @@ namespace Minomex.FindMe
             position = new GpsPoint(Convert.ToDouble(settings["StartMagnitude"],usFormat), Convert.ToDouble(settings["StartLatitude"],usFormat));
             level = Convert.ToInt32(settings["StartLevel"]);
             // The saved level is clamped to the same 1..16 range that ZoomIn and ZoomOut enforce.
-            level = Math.Min(16, Math.Max(1, level));
+            level = Math.Min(maxLevel, Math.Max(minLevel, level));
         }
 
         private void SaveSettings()

@@ -7,7 +7,7 @@ namespace Minomex.FindMe
     /// </summary>
     public static class Tiles
     {
-        private const int TileSize = 256;
+        public const int TileSize = 256;
         private const double MaxLatitude = 85.05112878;
 
         private static double Clip(double n, double minValue, double maxValue)
