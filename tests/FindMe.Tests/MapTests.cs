@@ -21,6 +21,10 @@ namespace FindMe.Tests
             Assert.Equal(Red, map.GetPixel(left + 3, top + 3).ToArgb());
             Assert.NotEqual(Red, map.GetPixel(left + 3, top - 3).ToArgb());
             Assert.NotEqual(Red, map.GetPixel(left - 3, top + 3).ToArgb());
+
+            main.Size = new Size(main.Width * 3, main.Height * 2);
+            map = App.Map(main);
+            Assert.Equal(Red, map.GetPixel(map.Width / 2 - 100, map.Height / 2 - 45).ToArgb());
             App.Close(main);
         }
 

@@ -407,9 +407,13 @@ namespace Minomex.FindMe
                 int restX = x % Tiles.TileSize;
                 int restY = y % Tiles.TileSize;
 
-                // The off-screen bitmap is created once at the size the panel has on the first
-                // paint and reused after that.
-                if (backgroundImage == null) backgroundImage = new Bitmap(displayPane.Bounds.Width, displayPane.Bounds.Height);
+                // The off-screen bitmap is reused while the panel keeps its size, and made again
+                // at the new size when the panel is resized.
+                if (backgroundImage == null || backgroundImage.Size != displayPane.Bounds.Size)
+                {
+                    if (backgroundImage != null) backgroundImage.Dispose();
+                    backgroundImage = new Bitmap(displayPane.Bounds.Width, displayPane.Bounds.Height);
+                }
                 Graphics bg = Graphics.FromImage(backgroundImage);
                 bg.Clear(Color.White);
 
@@ -442,8 +446,8 @@ namespace Minomex.FindMe
                             if (location != null)
                             {
                                 currentTile = new Bitmap(location);
-                                AddToCache(quadKey, currentTile);
                                 bg.DrawImage(currentTile, posX, posY);
+                                AddToCache(quadKey, currentTile);
 
                             }
                         }
@@ -460,8 +464,8 @@ namespace Minomex.FindMe
 
 
 
-                e.Graphics.DrawLine(new Pen(Color.Red), dispCenter.X - 5, dispCenter.Y, dispCenter.X + 5, dispCenter.Y);
-                e.Graphics.DrawLine(new Pen(Color.Red), dispCenter.X, dispCenter.Y - 5, dispCenter.X, dispCenter.Y + 5);
+                e.Graphics.DrawLine(Pens.Red, dispCenter.X - 5, dispCenter.Y, dispCenter.X + 5, dispCenter.Y);
+                e.Graphics.DrawLine(Pens.Red, dispCenter.X, dispCenter.Y - 5, dispCenter.X, dispCenter.Y + 5);
 
                 bg.Dispose();
             }
@@ -544,8 +548,8 @@ namespace Minomex.FindMe
                     {
                         int RX = x - (centerPixel.X - clip.Width / 2);
                         int RY = y - (centerPixel.Y - clip.Height / 2);
-                        g.FillRectangle(new SolidBrush(Color.Red), RX - 2, RY - 2, 5, 5);
-                        g.DrawRectangle(new Pen(Color.Black), RX - 2, RY - 2, 5, 5);
+                        g.FillRectangle(Brushes.Red, RX - 2, RY - 2, 5, 5);
+                        g.DrawRectangle(Pens.Black, RX - 2, RY - 2, 5, 5);
                     }
                 }
             }
@@ -590,11 +594,13 @@ namespace Minomex.FindMe
             tileCache.Add(key);
             // The cache grows to twice cacheSize and is then cut back to the first cacheSize keys
             // added. With cacheSize 10, the 21st tile trims the list to 10, and tiles 11 to 21 are
-            // removed from memory and reloaded from disk on the next paint.
+            // disposed, removed from memory and reloaded from disk on the next paint. The caller
+            // has already drawn the new tile.
             if (tileCache.Count > cacheSize * 2)
             {
                 for (int i = cacheSize; i < tileCache.Count; i++)
                 {
+                    ((Bitmap)tiles[tileCache[i]]).Dispose();
                     tiles.Remove(tileCache[i]);
                 }
 
